@@ -77,7 +77,7 @@ public class OpenSceneManager : MonoBehaviour {
       if (loadImage) { // we are dealing with gameObject
         loadImage.gameObject.SetActive(true);
       }
-      Application.LoadLevel(2);
+      Application.LoadLevel(3);
       loadLock = false;
     }
   }

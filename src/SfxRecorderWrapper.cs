@@ -53,6 +53,7 @@ public class SfxRecorderWrapper : MonoBehaviour
         if (sfxWrapper != null)
         {
             sfxWrapper.recSfx();
+            LeaderBoardManager.instance.ReportSfxRecording(FileName);
         }
 
     }

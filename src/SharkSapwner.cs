@@ -183,6 +183,8 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
             pointerPos = pointer.transform.position;
             upointerPos = upointer.transform.position;
             playerInstance.InIntro = true;
+            // The tutorial's sharks come with its shark tip.
+            StartCoroutine(sharkSpawnDelay());
         }
 
         // The player was instantiated in Awake, so it already exists when Start looks it up by
@@ -207,7 +209,8 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
             introStateMachine();
 
         updateStats();
-        doNetCompleteTextEffects();
+        if (!IsIntroScene)
+            doNetCompleteTextEffects();
         // Until the net reaches 15% a fly spawn coroutine starts every frame; each waits, then
         // fills the slots only while fewer flies are counted than there are slots.
         if(startSpawning)
@@ -555,7 +558,7 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
                     playeScript.GmOver = true;
                 }
             }
-            gameOverText.text = "GAME OVER :(" + "\n\n" + netText.text + " net completed";
+            gameOverText.text = "GAME OVER :(" + "\n\n" + precentage.ToString("0%") + " net completed";
         }
 
         Invoke("clenupScene", 7f);
@@ -820,6 +823,8 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
     IEnumerator saveHighScore()
     {
         LeaderBoardManager.instance.ReportScore(highScore, PlayerUntouched, false);
+        ScoreManager.instance.AddScoreToTable(highScore);
+        ScoreManager.instance.SaveScoreData();
         yield return new WaitForSeconds(0f);
     }
 

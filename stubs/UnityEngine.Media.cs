@@ -1,0 +1,98 @@
+// Stand-in for the Unity engine (UnityEngine): the camera, sprites, animators, audio and particles.
+// Nothing is drawn or heard: each keeps the state the scripts read, and a sound that starts says
+// so in the log.
+using System;
+
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public float orthographicSize = 5f;
+
+        /// <summary>The camera on the active object tagged MainCamera.</summary>
+        public static Camera main
+        {
+            get
+            {
+                GameObject go = GameObject.FindGameObjectWithTag("MainCamera");
+                return go == null ? null : go.GetComponent<Camera>();
+            }
+        }
+
+        public float aspect { get { return Screen.width / (float)Screen.height; } }
+
+        /// <summary>Orthographic: pixels from the bottom left to world units around the camera.</summary>
+        public Vector3 ScreenToWorldPoint(Vector3 p)
+        {
+            Vector3 c = transform.position;
+            return new Vector3(
+                c.x + (p.x / Screen.width - 0.5f) * 2f * orthographicSize * aspect,
+                c.y + (p.y / Screen.height - 0.5f) * 2f * orthographicSize,
+                c.z + p.z);
+        }
+    }
+
+    public class SpriteRenderer : Component
+    {
+        public Color color = Color.white;
+    }
+
+    public class Animator : Behaviour
+    {
+        [NonSerialized] System.Collections.Generic.Dictionary<string, int> ints = new System.Collections.Generic.Dictionary<string, int>();
+
+        public void SetInteger(string name, int value) { ints[name] = value; }
+        public int GetInteger(string name) { int v; return ints.TryGetValue(name, out v) ? v : 0; }
+    }
+
+    /// <summary>A blank clip of a given length.</summary>
+    public class AudioClip : Object
+    {
+        public float length;
+
+        public AudioClip(string name, float length)
+        {
+            this.name = name;
+            this.length = length;
+        }
+    }
+
+    /// <summary>Plays on the audio clock (unscaled time) until its clip's length has run out.</summary>
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        [NonSerialized] double start;
+        [NonSerialized] double end = -1;
+
+        public bool isPlaying { get { return clip != null && AudioSettings.dspTime < end; } }
+
+        public void Play() { PlayScheduled(AudioSettings.dspTime); }
+
+        public void PlayScheduled(double time)
+        {
+            if (clip == null)
+                return;
+            start = time;
+            end = time + clip.length;
+            Engine.Log("audio", string.Format(System.Globalization.CultureInfo.InvariantCulture,
+                "{0} plays {1} at volume {2:0.00}{3}", name, clip.name, volume,
+                time > AudioSettings.dspTime ? string.Format(System.Globalization.CultureInfo.InvariantCulture, " from {0:0.0} s", time) : ""));
+        }
+
+        public void Stop() { end = -1; }
+    }
+
+    /// <summary>Plays for its duration in game (scaled) time.</summary>
+    public class ParticleSystem : Component
+    {
+        public float duration = 1f;
+        [NonSerialized] float until = -1;
+
+        public bool isPlaying { get { return Time.time < until; } }
+        public bool isStopped { get { return !isPlaying; } }
+
+        public void Play() { until = Time.time + duration; }
+    }
+}
