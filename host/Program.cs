@@ -48,13 +48,13 @@ public static class GameHost
             case "tap/3":
                 Input.Tap(new Vector2((Number(words[1]) + 0.5f) * Screen.width / COLUMNS,
                     Screen.height - (Number(words[2]) + 0.5f) * Screen.height / ROWS));
-                Engine.Frame(FRAME);
+                Step();
                 return "";
             case "key/2":
                 if (words[1] != "escape")
                     break;
                 Input.PressKey(KeyCode.Escape);
-                Engine.Frame(FRAME);
+                Step();
                 return "";
             case "click/3":
                 return Click(words[1], words[2]);
@@ -63,7 +63,7 @@ public static class GameHost
                 if (bar == null || bar.GetComponent<Slider>() == null)
                     return "no slider " + words[1] + "\n";
                 bar.GetComponent<Slider>().value = Number(words[2]);
-                Engine.Frame(FRAME);
+                Step();
                 return "";
             case "wait/2":
                 for (float t = 0; t < Number(words[1]) - FRAME / 2 && !Engine.QuitRequested; t += FRAME)
@@ -71,6 +71,15 @@ public static class GameHost
                 return "";
         }
         return "commands: screen | tap COL ROW | key escape | click OBJECT METHOD | slide OBJECT VALUE | wait SECONDS\n";
+    }
+
+    /// <summary>One frame; when it loaded a scene, one more, so that the new scene has started.</summary>
+    static void Step()
+    {
+        int level = Application.loadedLevel;
+        Engine.Frame(FRAME);
+        if (Application.loadedLevel != level)
+            Engine.Frame(FRAME);
     }
 
     static float Number(string word)
@@ -94,7 +103,7 @@ public static class GameHost
         {
             Engine.Log("exception", script.GetType().Name + "." + method + ": " + e.InnerException.Message);
         }
-        Engine.Frame(FRAME);
+        Step();
         return "";
     }
 

@@ -76,9 +76,20 @@ namespace UnityEngine
                 return;
             start = time;
             end = time + clip.length;
-            Engine.Log("audio", string.Format(System.Globalization.CultureInfo.InvariantCulture,
-                "{0} plays {1} at volume {2:0.00}{3}", name, clip.name, volume,
-                time > AudioSettings.dspTime ? string.Format(System.Globalization.CultureInfo.InvariantCulture, " from {0:0.0} s", time) : ""));
+            starts.Add((this, clip, time));
+        }
+
+        internal static readonly System.Collections.Generic.List<(AudioSource, AudioClip, double)> starts =
+            new System.Collections.Generic.List<(AudioSource, AudioClip, double)>();
+
+        /// <summary>At the end of a frame, the sounds started in it, at the volume they then have.</summary>
+        internal static void LogStarts()
+        {
+            System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+            foreach ((AudioSource source, AudioClip played, double time) in starts)
+                Engine.Log("audio", string.Format(invariant, "{0} plays {1} at volume {2:0.00}{3}", source.name, played.name, source.volume,
+                    time > AudioSettings.dspTime ? string.Format(invariant, " from {0:0.0} s", time) : ""));
+            starts.Clear();
         }
 
         public void Stop() { end = -1; }

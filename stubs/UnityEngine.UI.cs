@@ -30,10 +30,20 @@ namespace UnityEngine.UI
 
             public void AddListener(Action<float> call) { listeners.Add(call); }
 
+            /// <summary>A listener's exception is logged and the others still run, as in Unity.</summary>
             internal void Invoke(float value)
             {
                 foreach (Action<float> call in listeners.ToArray())
-                    call(value);
+                {
+                    try
+                    {
+                        call(value);
+                    }
+                    catch (Exception e)
+                    {
+                        Engine.Log("exception", "onValueChanged: " + e.GetType().Name + ": " + e.Message);
+                    }
+                }
             }
         }
 
