@@ -113,6 +113,7 @@ public class JobTests : GameTest
         Run("wait 1");
         GameObject shark = GameObject.FindGameObjectWithTag("Shark");
         Assert.NotNull(shark);
+        Assert.All(GameObject.FindGameObjectsWithTag("Fly"), f => Assert.True(f.GetComponent<FlyScript>().isHealthFly));
         Spawner.Energy = 60;
         Player.transform.parent = null;
         Player.transform.position = shark.transform.position;
@@ -139,11 +140,13 @@ public class JobTests : GameTest
     {
         OpenGame();
         Run("wait 30");
+        SharkAI shark = UnityEngine.Object.Instantiate(Spawner.Shark, new Vector3(-9.5f, 4.5f, 0), Quaternion.identity) as SharkAI;
         while (Net.NumberOfInactiveSegments > 0)
             Net.ActivateNetSegment();
         Run("wait 0.1");
         Assert.StartsWith("GAME OVER :)\n\nCongratulations!\n\nWorld rank: 1", Find<Text>("GameOverTxt").text);
         Assert.True(Logged("New high score reported!"));
+        Assert.Equal(180f, shark.transform.rotation.eulerAngles.z, 1);
         Run("click MainCamera RestartApp", "click Menu openLeaderboard", "click Menu openAchievements");
         Assert.True(Logged("1. you 30"));
         Assert.True(Logged("[x] ACHIEVEMENT_ID_FIRST_TRY"));

@@ -165,6 +165,40 @@ public class RuleTests : GameTest
         Assert.Equal(0, Application.loadedLevel);
     }
 
+    [Fact]
+    public void SharkAI_ASmartSharkBlinksAndChasesForItsTime()
+    {
+        OpenGame();
+        Run("wait 1");
+        SharkAI shark = UnityEngine.Object.Instantiate(Spawner.Shark, new Vector3(-6, -3, 0), Quaternion.identity) as SharkAI;
+        shark.MoveTime = 1f;
+        shark.EndPosition = new Vector3(-6, 4, 0);
+        shark.startChasePlayer(1f);
+        Run("wait 0.5");
+        Assert.True(shark.transform.position.x > -5.6f && shark.transform.position.y < -2.9f);
+        Assert.Equal(Color.red, shark.GetComponent<SpriteRenderer>().color);
+        Run("wait 0.6");
+        Assert.False(shark.SmartShark);
+        Run("wait 0.5");
+        Assert.True(shark.transform.position.y > -2.9f);
+    }
+
+    [Fact]
+    public void BGGraphicsManager_AtMostThreeCloudsDriftRightAndGo()
+    {
+        OpenGame();
+        GameObject first = null;
+        for (int i = 0; i < 60; i++)
+        {
+            Run("wait 1");
+            GameObject[] clouds = GameObject.FindGameObjectsWithTag("Clouds");
+            Assert.InRange(clouds.Length, 1, 3);
+            first = first ?? clouds[0];
+            Assert.True(first == null || first.transform.position.x <= 7.9f);
+        }
+        Assert.True(first == null);
+    }
+
     static float[] SavedTable()
     {
         ScoreManager.instance.SaveScoreData();
