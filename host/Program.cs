@@ -91,20 +91,23 @@ public static class GameHost
     static string Click(string objectName, string method)
     {
         GameObject go = GameObject.Find(objectName);
-        MonoBehaviour script = go == null ? null : Array.Find(go.GetComponents<MonoBehaviour>(),
-            c => c is MonoBehaviour && c.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance, Type.EmptyTypes) != null) as MonoBehaviour;
-        if (script == null)
-            return "no button " + objectName + " " + method + "\n";
-        try
+        foreach (MonoBehaviour script in go == null ? new MonoBehaviour[0] : go.GetComponents<MonoBehaviour>())
         {
-            script.GetType().GetMethod(method, Type.EmptyTypes).Invoke(script, null);
+            MethodInfo handler = script.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance, Type.EmptyTypes);
+            if (handler == null)
+                continue;
+            try
+            {
+                handler.Invoke(script, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                Engine.Log("exception", script.GetType().Name + "." + method + ": " + e.InnerException.Message);
+            }
+            Step();
+            return "";
         }
-        catch (TargetInvocationException e)
-        {
-            Engine.Log("exception", script.GetType().Name + "." + method + ": " + e.InnerException.Message);
-        }
-        Step();
-        return "";
+        return "no button " + objectName + " " + method + "\n";
     }
 
     /// <summary>The camera's view as characters, then the active UI by object name.</summary>

@@ -190,15 +190,21 @@ public static class Scenes
         return seg;
     }
 
+    /// <summary>What the spider and the sharks both carry; returns their own AudioSource.</summary>
+    static AudioSource Creature(GameObject go, float radius)
+    {
+        go.AddComponent<Rigidbody2D>();
+        go.AddComponent<CircleCollider2D>().radius = radius;
+        go.AddComponent<SpriteRenderer>();
+        go.AddComponent<Animator>();
+        return go.AddComponent<AudioSource>();
+    }
+
     static PlayerControl PlayerPrefab()
     {
         PlayerControl player = Prefab<PlayerControl>("Player", "Player");
         GameObject go = player.gameObject;
-        go.AddComponent<Rigidbody2D>();
-        go.AddComponent<CircleCollider2D>().radius = 0.25f;
-        go.AddComponent<SpriteRenderer>();
-        go.AddComponent<Animator>();
-        player.PlayerSfxAudioSource = go.AddComponent<AudioSource>();
+        player.PlayerSfxAudioSource = Creature(go, 0.25f);
         player.PlayerSfxNetSound = new AudioClip("spider_net", 0.3f);
         player.PlayerSfxFlySound = new AudioClip("spider_jump", 0.4f);
         player.PlayerSfxHitSound = new AudioClip("spider_hit", 0.5f);
@@ -219,11 +225,7 @@ public static class Scenes
     {
         SharkAI shark = Prefab<SharkAI>("Shark", "Shark");
         GameObject go = shark.gameObject;
-        go.AddComponent<Rigidbody2D>();
-        go.AddComponent<CircleCollider2D>().radius = 0.4f;
-        go.AddComponent<SpriteRenderer>();
-        go.AddComponent<Animator>();
-        shark.SharkSfxAudioSource = go.AddComponent<AudioSource>();
+        shark.SharkSfxAudioSource = Creature(go, 0.4f);
         shark.SharkSfxAttack = new AudioClip("shark_attack", 0.6f);
         shark.SharkSfxGrowl_1 = new AudioClip("shark_growl_1", 0.8f);
         shark.SharkSfxGrowl_2 = new AudioClip("shark_growl_2", 0.8f);

@@ -102,11 +102,10 @@ namespace GooglePlayGames
 
         public void ReportScore(long score, string board, Action<bool> callback)
         {
-            Board b;
+            Board b = null;
             bool ok = signedIn && boards.TryGetValue(board, out b);
             if (ok)
             {
-                b = boards[board];
                 long old;
                 if (!b.best.TryGetValue(Me, out old) || (b.lowerIsBetter ? score < old : score > old))
                     b.best[Me] = score;

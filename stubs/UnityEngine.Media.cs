@@ -63,7 +63,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
-        [NonSerialized] double start;
         [NonSerialized] double end = -1;
 
         public bool isPlaying { get { return clip != null && AudioSettings.dspTime < end; } }
@@ -74,7 +73,6 @@ namespace UnityEngine
         {
             if (clip == null)
                 return;
-            start = time;
             end = time + clip.length;
             starts.Add((this, clip, time));
         }

@@ -164,10 +164,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            foreach (GameObject go in Engine.objects)
-                if (go.name == name && go.Alive && go.activeInHierarchy)
-                    return go;
-            return null;
+            return Engine.Objects().Find(go => go.name == name);
         }
 
         public static GameObject FindGameObjectWithTag(string tag)
@@ -178,7 +175,7 @@ namespace UnityEngine
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
-            return Engine.objects.FindAll(go => go.tag == tag && go.Alive && go.activeInHierarchy).ToArray();
+            return Engine.Objects().FindAll(go => go.tag == tag).ToArray();
         }
     }
 

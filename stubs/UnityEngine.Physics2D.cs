@@ -81,20 +81,19 @@ namespace UnityEngine
         static List<Collider2D> Colliders()
         {
             List<Collider2D> all = new List<Collider2D>();
-            foreach (GameObject go in Engine.objects)
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.components)
-                        if (c is Collider2D && ((Collider2D)c).enabled)
-                            all.Add((Collider2D)c);
+            foreach (GameObject go in Engine.Objects())
+                foreach (Component c in go.components)
+                    if (c is Collider2D && ((Collider2D)c).enabled)
+                        all.Add((Collider2D)c);
             return all;
         }
 
         internal static void Step(float dt)
         {
-            foreach (GameObject go in Engine.objects.ToArray())
+            foreach (GameObject go in Engine.Objects())
             {
                 Rigidbody2D rb = go.GetComponent<Rigidbody2D>();
-                if (rb == null || !go.activeInHierarchy)
+                if (rb == null)
                     continue;
                 Vector2 pos = go.transform.position;
                 if (rb.hasMove)

@@ -151,7 +151,7 @@ public class JobTests : GameTest
         Assert.True(Logged("1. you 30"));
         Assert.True(Logged("[x] ACHIEVEMENT_ID_FIRST_TRY"));
         Assert.True(Logged("[x] ACHIEVEMENT_ID_PERFECT_LEVEL_HIGH_SCORE"));
-        Assert.True(File.ReadAllText(Path.Combine(DataPath, "settings.ini")).Contains("scoreTable="));
+        Assert.Contains("scoreTable=", File.ReadAllText(Path.Combine(DataPath, "settings.ini")));
         Assert.Equal(2, ScoreManager.instance.GetCurrentRank(31f));
     }
 
