@@ -41,7 +41,8 @@ public class PauseMeni : MonoBehaviour {
   public void RestartApp() {
     if (!runLock) {
       // timeScale is reset before loading because it persists across scenes, and a restart while
-      // paused would otherwise start frozen.
+      // paused would otherwise start frozen; IsPause is cleared so this frame's Update keeps it at 1.
+      IsPause = false;
       Time.timeScale = 1;
       Application.LoadLevel(0);
       // Set after the call so repeated button presses during the load are ignored.

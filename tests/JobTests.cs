@@ -156,7 +156,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Pause_EscapeStopsTimeAndMusic_ContinueResumes_ExitQuits()
+    public void Pause_EscapeStopsTimeAndMusic_ContinueResumes_RestartRunsTheMenu_ExitQuits()
     {
         OpenGame();
         Run("key escape", "wait 0.1");
@@ -169,6 +169,11 @@ public class JobTests : GameTest
         Run("click MainCamera ContinueApp", "wait 0.1");
         Assert.Null(GameObject.Find("PauseMeni"));
         Assert.Equal(1f, Time.timeScale);
+        Run("key escape", "click MainCamera RestartApp", "wait 1.5");
+        Assert.Equal(0, Application.loadedLevel);
+        Assert.True(Time.timeSinceLevelLoad > 1f);
+        Assert.Equal("Sign out", Find<Text>("Text").text);
+        OpenGame();
         Run("click MainCamera ExitApp");
         Assert.True(Engine.QuitRequested);
     }
