@@ -46,8 +46,10 @@ public static class GameHost
             case "screen/1":
                 return DrawScreen();
             case "tap/3":
-                Input.Tap(new Vector2((Number(words[1]) + 0.5f) * Screen.width / COLUMNS,
-                    Screen.height - (Number(words[2]) + 0.5f) * Screen.height / ROWS));
+                if (!Number(words[1], out float col) || !Number(words[2], out float row))
+                    break;
+                Input.Tap(new Vector2((col + 0.5f) * Screen.width / COLUMNS,
+                    Screen.height - (row + 0.5f) * Screen.height / ROWS));
                 Step();
                 return "";
             case "key/2":
@@ -59,14 +61,18 @@ public static class GameHost
             case "click/3":
                 return Click(words[1], words[2]);
             case "slide/3":
+                if (!Number(words[2], out float value))
+                    break;
                 GameObject bar = GameObject.Find(words[1]);
                 if (bar == null || bar.GetComponent<Slider>() == null)
                     return "no slider " + words[1] + "\n";
-                bar.GetComponent<Slider>().value = Number(words[2]);
+                bar.GetComponent<Slider>().value = value;
                 Step();
                 return "";
             case "wait/2":
-                for (float t = 0; t < Number(words[1]) - FRAME / 2 && !Engine.QuitRequested; t += FRAME)
+                if (!Number(words[1], out float seconds))
+                    break;
+                for (float t = 0; t < seconds - FRAME / 2 && !Engine.QuitRequested; t += FRAME)
                     Engine.Frame(FRAME);
                 return "";
         }
@@ -82,9 +88,9 @@ public static class GameHost
             Engine.Frame(FRAME);
     }
 
-    static float Number(string word)
+    static bool Number(string word, out float value)
     {
-        return float.Parse(word, CultureInfo.InvariantCulture);
+        return float.TryParse(word, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
     }
 
     /// <summary>A UI button: calls that public method on the object's script, then runs a frame.</summary>
