@@ -65,12 +65,12 @@ public class FlyScript : MonoBehaviour
         defaultColor = this.GetComponent<SpriteRenderer>().color;
 
 
-        // If EnergyBarParticle is missing, the exception also skips the StartPoint lookup and
-        // leaves playerStartPos unset. energyBarPS is checked before use.
+        // StartPoint is looked up first, so a missing EnergyBarParticle only leaves energyBarPS
+        // unset. energyBarPS is checked before use.
         try
         {
-            energyBarPS = GameObject.Find("EnergyBarParticle").GetComponent<ParticleSystem>();
             playerStartPos = GameObject.Find("StartPoint");
+            energyBarPS = GameObject.Find("EnergyBarParticle").GetComponent<ParticleSystem>();
         }
         catch { }
 
@@ -163,8 +163,8 @@ public class FlyScript : MonoBehaviour
                 if (flip == 1)
                 {
                     sharkSpawner.IncreaseDifficulty();
-                    flip = 1 - flip;
                 }
+                flip = 1 - flip;
 
                 if (energyBarPS)
                 {

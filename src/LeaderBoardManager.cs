@@ -198,7 +198,10 @@ public class LeaderBoardManager : MonoBehaviour
                 {
                     PlayGamesPlatform.Instance.ReportScore((long)(score * 1000f), "LEADERBOARD_ID_TOP_10_LOWEST_TIME", (bool success) =>
                     {
-                        ToastManager.instance.ShortToast("New high score reported!");
+                        if (success)
+                        {
+                            ToastManager.instance.ShortToast("New high score reported!");
+                        }
                     });
                 }
             }

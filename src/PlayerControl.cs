@@ -317,7 +317,7 @@ public class PlayerControl : MonoBehaviour {
 				if ((int)BodyVelX ==0)
 				{
 					rot = transform.rotation;
-					if ((int)rot.eulerAngles.z ==0)
+					if ((int)rot.eulerAngles.z !=90  && (int)rot.eulerAngles.z !=270  )
 						rot.eulerAngles = new Vector3 (0, 0, -90);
 				}
 				else if (BodyVelX > 0) {

@@ -98,6 +98,12 @@ public class JobTests : GameTest
         GameObject.FindGameObjectWithTag("Fly").GetComponent<FlyScript>().setHealthFly();
         CatchFly(true);
         Assert.Equal(27f, Spawner.Energy);
+
+        // A scene without the energy particle still starts its flies.
+        Engine.LoadLevelNow(2);
+        UnityEngine.Object.Destroy(GameObject.Find("EnergyBarParticle"));
+        Run("wait 2");
+        Assert.False(Logged("[exception]"));
     }
 
     [Fact]
