@@ -319,7 +319,7 @@ public class LeaderBoardManager : MonoBehaviour
                             scoreData = data;
                             // The player's own best is kept for comparison before uploading a new
                             // time.
-                            playerScore = (long)data.PlayerScore.value;
+                            playerScore = data.PlayerScore.value;
                             getTopTenScores();
                         }
                         else

@@ -92,8 +92,8 @@ public class NetLayouter : MonoBehaviour {
     for (int index3 = 0; index3 < LevelNumber; index3++) {
       // Whole segments that fit along each side, e.g. a width of 25 with SegLength 4 gives 6, with
       // the remainder left unfilled.
-      int point1 = (int) Mathf.FloorToInt(Mathf.Abs(levelPoints[index3*2].x - levelPoints[index3*2+1].x) / SegLength);
-      int point2 = (int) Mathf.FloorToInt(Mathf.Abs(levelPoints[index3*2].y - levelPoints[index3*2+1].y) / SegLength);
+      int point1 = Mathf.FloorToInt(Mathf.Abs(levelPoints[index3*2].x - levelPoints[index3*2+1].x) / SegLength);
+      int point2 = Mathf.FloorToInt(Mathf.Abs(levelPoints[index3*2].y - levelPoints[index3*2+1].y) / SegLength);
       nbOfSegsPerLevel.Add(new Vector2(point1, point2));
     }
   }
@@ -105,12 +105,12 @@ public class NetLayouter : MonoBehaviour {
   /// </summary>
   Vector3 ComputeSubLevelPoints(Vector3 point, bool isStartPoint) {
     int offset = LevelSpearation * SegLength;
-    int newX = (int)Mathf.FloorToInt(point.x - offset);
-    int newY = (int)Mathf.FloorToInt(point.y + offset);
+    int newX = Mathf.FloorToInt(point.x - offset);
+    int newY = Mathf.FloorToInt(point.y + offset);
     float z = point.z;
     if (isStartPoint) {
-      newX = (int)Mathf.FloorToInt(point.x + offset);
-      newY = (int)Mathf.FloorToInt(point.y - offset);
+      newX = Mathf.FloorToInt(point.x + offset);
+      newY = Mathf.FloorToInt(point.y - offset);
       z = point.z;
     }
     return new Vector3(newX, newY, z);

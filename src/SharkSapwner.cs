@@ -479,36 +479,36 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
         // ones. With 100 segments: under 8 gives 0, over 8 gives 0.3, over 30 gives 0.4, over 40
         // gives 0.5, over 60 gives 1.3, over 70 gives 1.7 and over 80 gives 4.0. Exactly 8 leaves
         // the previous value.
-        if (nbOfFreeSpaces < (int)((float)netGenerator.MaxNumberOfSegements * 0.08f))
+        if (nbOfFreeSpaces < (int)(netGenerator.MaxNumberOfSegements * 0.08f))
         {
             ChanceToSpawnSmartShark = 0.0f;
         }
-        if (nbOfFreeSpaces > (int)((float)netGenerator.MaxNumberOfSegements * 0.08f))
+        if (nbOfFreeSpaces > (int)(netGenerator.MaxNumberOfSegements * 0.08f))
         {
             ChanceToSpawnSmartShark = 0.3f;
         }
 
-        if (nbOfFreeSpaces > (int)((float)netGenerator.MaxNumberOfSegements * 0.3f))
+        if (nbOfFreeSpaces > (int)(netGenerator.MaxNumberOfSegements * 0.3f))
         {
             ChanceToSpawnSmartShark = 0.4f;
         }
 
-        if (nbOfFreeSpaces > (int)((float)netGenerator.MaxNumberOfSegements * 0.4f))
+        if (nbOfFreeSpaces > (int)(netGenerator.MaxNumberOfSegements * 0.4f))
         {
             ChanceToSpawnSmartShark = 0.5f;
         }
 
-        if(nbOfFreeSpaces > (int)((float)netGenerator.MaxNumberOfSegements * 0.6f))
+        if(nbOfFreeSpaces > (int)(netGenerator.MaxNumberOfSegements * 0.6f))
         {
             ChanceToSpawnSmartShark = 1.3f;
         }
 
-        if (nbOfFreeSpaces > (int)((float)netGenerator.MaxNumberOfSegements * 0.7f))
+        if (nbOfFreeSpaces > (int)(netGenerator.MaxNumberOfSegements * 0.7f))
         {
             ChanceToSpawnSmartShark = 1.7f;
         }
 
-        if (nbOfFreeSpaces > (int)((float)netGenerator.MaxNumberOfSegements * 0.8f))
+        if (nbOfFreeSpaces > (int)(netGenerator.MaxNumberOfSegements * 0.8f))
         {
             ChanceToSpawnSmartShark = 4.0f;
         }
@@ -552,7 +552,7 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
             GameObject player = GameObject.FindGameObjectWithTag("Player");
             if (player != null)
             {
-                PlayerControl playeScript = player.GetComponent<PlayerControl>() as PlayerControl;
+                PlayerControl playeScript = player.GetComponent<PlayerControl>();
                 if (playeScript != null)
                 {
                     playeScript.GmOver = true;
@@ -591,19 +591,19 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
             // be.
             haveMegaShark = spawn(0.5f, (precentage > 0.5f), true);
         }
-        yield return new WaitForSeconds((float)UnityEngine.Random.Range(0, 3));
+        yield return new WaitForSeconds(UnityEngine.Random.Range(0, 3));
 
         if (!gmOver && precentage > 0.25f)
         {
             haveMegaShark = spawn(3.9f, haveMegaShark, true);
         }
-        yield return new WaitForSeconds((float)UnityEngine.Random.Range(0, 3));
+        yield return new WaitForSeconds(UnityEngine.Random.Range(0, 3));
 
         if (!gmOver && precentage > 0.3f)
         {
             haveMegaShark = spawn(-2.7f, haveMegaShark, true);
         }
-        yield return new WaitForSeconds((float)UnityEngine.Random.Range(0, 3));
+        yield return new WaitForSeconds(UnityEngine.Random.Range(0, 3));
 
         if (!gmOver && precentage > 0.6f)
         {
@@ -875,7 +875,7 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
 
     private void instanceFly(int i)
     {
-        flyInstance[i] = Instantiate(Fly) as FlyScript;
+        flyInstance[i] = Instantiate(Fly);
         flyInstance[i].UpLeftCorner = FlyPilars[0];
         flyInstance[i].DownRightCorner = FlyPilars[1];
         // This counter is what flySpawnWithDelay checks before refilling; destroyFly decrements

@@ -19,7 +19,7 @@ private Rigidbody2D rb2D;
 
     private void Start()
     {
-        animator = GetComponent<Animator>() as Animator;
+        animator = GetComponent<Animator>();
         if(animator)
             animator.SetInteger("AnimState", AnimState);
 
@@ -29,7 +29,7 @@ private Rigidbody2D rb2D;
             inverseMoveTime = 1f / MoveTime;
             if (PatrolPoints[0] != null)
                 transform.position = PatrolPoints[0].transform.position;
-            rb2D = GetComponent<Rigidbody2D>() as Rigidbody2D;
+            rb2D = GetComponent<Rigidbody2D>();
         }
     }
 
