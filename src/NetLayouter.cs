@@ -107,13 +107,11 @@ public class NetLayouter : MonoBehaviour {
     int offset = LevelSpearation * SegLength;
     int newX = Mathf.FloorToInt(point.x - offset);
     int newY = Mathf.FloorToInt(point.y + offset);
-    float z = point.z;
     if (isStartPoint) {
       newX = Mathf.FloorToInt(point.x + offset);
       newY = Mathf.FloorToInt(point.y - offset);
-      z = point.z;
     }
-    return new Vector3(newX, newY, z);
+    return new Vector3(newX, newY, point.z);
   }
 
   /// <summary>
@@ -131,8 +129,7 @@ public class NetLayouter : MonoBehaviour {
         Vector3 point1 = new Vector3(newAxisValue, newAxisValue2, z);
         RopeSegment netSeg = Instantiate (NetSeg, point1, Quaternion.Euler(0, 0, 90)) as RopeSegment;
         netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayerH");
-        var spriterRenderer = netSeg.GetComponent<SpriteRenderer>();
-        spriterRenderer.color = Color.green;
+        netSeg.GetComponent<SpriteRenderer>().color = Color.green;
         if (i != 0) {
           netSeg.gameObject.SetActive(false);
           inactiveSegments.Add(netSeg);
@@ -147,8 +144,7 @@ public class NetLayouter : MonoBehaviour {
         point1 = new Vector3(newAxisValue, newAxisValue2, z);
         netSeg = Instantiate (NetSeg, point1, Quaternion.Euler(0, 0, 270)) as RopeSegment;
         netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayerH");
-        spriterRenderer = netSeg.GetComponent<SpriteRenderer>();
-        spriterRenderer.color = Color.green;
+        netSeg.GetComponent<SpriteRenderer>().color = Color.green;
         if (i != 0) {
           netSeg.gameObject.SetActive(false);
           inactiveSegments.Add(netSeg);
@@ -167,8 +163,7 @@ public class NetLayouter : MonoBehaviour {
         Vector3 point1 = new Vector3(newAxisValue, newAxisValue2, z);
         RopeSegment netSeg = Instantiate (NetSeg, point1, Quaternion.Euler(0, 0, 0)) as RopeSegment;
         netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayerV");
-        var spriterRenderer = netSeg.GetComponent<SpriteRenderer>();
-        spriterRenderer.color = Color.green;
+        netSeg.GetComponent<SpriteRenderer>().color = Color.green;
         if (i != 0) {
           netSeg.gameObject.SetActive(false);
           inactiveSegments.Add(netSeg);
@@ -183,8 +178,7 @@ public class NetLayouter : MonoBehaviour {
         point1 = new Vector3(newAxisValue, newAxisValue2, z);
         netSeg = Instantiate (NetSeg, point1, Quaternion.Euler(0, 0, 180)) as RopeSegment;
         netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayerV");
-        spriterRenderer = netSeg.GetComponent<SpriteRenderer>();
-        spriterRenderer.color = Color.green;
+        netSeg.GetComponent<SpriteRenderer>().color = Color.green;
         if (i != 0) {
           netSeg.gameObject.SetActive(false);
           inactiveSegments.Add(netSeg);
@@ -198,9 +192,7 @@ public class NetLayouter : MonoBehaviour {
     // defaultColor is read from the first active segment, which was just set to green; if level 0
     // produced no segments it keeps Color's default value.
     if ( activeSegments.Count != 0 ) {
-      RopeSegment test = activeSegments[0];
-      var spriterRenderer = test.GetComponent<SpriteRenderer>();
-      defaultColor = spriterRenderer.color;
+      defaultColor = activeSegments[0].GetComponent<SpriteRenderer>().color;
     }
   }
 
@@ -217,8 +209,7 @@ public class NetLayouter : MonoBehaviour {
       Vector3 point1 = new Vector3(middleXCoordinate, newAxisValue2, z);
       RopeSegment netSeg = Instantiate (NetSeg, point1, Quaternion.Euler(0, 0, 0)) as RopeSegment;
       netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayerV");
-      var spriterRenderer = netSeg.GetComponent<SpriteRenderer>();
-      spriterRenderer.color = Color.green;
+      netSeg.GetComponent<SpriteRenderer>().color = Color.green;
       activeSegments.Add(netSeg);
       netSeg.transform.parent = NetCollec.transform;
       i++;
@@ -238,8 +229,7 @@ public class NetLayouter : MonoBehaviour {
       Vector3 point1 = new Vector3(topLeftX, topLeftY, z);
       RopeSegment netSeg = Instantiate (NetSegDiag, point1, Quaternion.Euler(0, 0, 45)) as RopeSegment;
       netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayer45");
-      var spriterRenderer = netSeg.GetComponent<SpriteRenderer>();
-      spriterRenderer.color = Color.green;
+      netSeg.GetComponent<SpriteRenderer>().color = Color.green;
       netSeg.gameObject.SetActive(false);
       inactiveSegments.Add(netSeg);
       netSeg.transform.parent = NetCollec.transform;
@@ -247,8 +237,7 @@ public class NetLayouter : MonoBehaviour {
       point1 = new Vector3(topLeftX, bottomRightY, z);
       netSeg = Instantiate (NetSegDiag, point1, Quaternion.Euler(0, 0, 135)) as RopeSegment;
       netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayer135");
-      spriterRenderer = netSeg.GetComponent<SpriteRenderer>();
-      spriterRenderer.color = Color.green;
+      netSeg.GetComponent<SpriteRenderer>().color = Color.green;
       netSeg.gameObject.SetActive(false);
       inactiveSegments.Add(netSeg);
       netSeg.transform.parent = NetCollec.transform;
@@ -256,8 +245,7 @@ public class NetLayouter : MonoBehaviour {
       point1 = new Vector3(bottomRightX, topLeftY, z);
       netSeg = Instantiate (NetSegDiag, point1, Quaternion.Euler(0, 0, 315)) as RopeSegment;
       netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayer135");
-      spriterRenderer = netSeg.GetComponent<SpriteRenderer>();
-      spriterRenderer.color = Color.green;
+      netSeg.GetComponent<SpriteRenderer>().color = Color.green;
       netSeg.gameObject.SetActive(false);
       inactiveSegments.Add(netSeg);
       netSeg.transform.parent = NetCollec.transform;
@@ -265,8 +253,7 @@ public class NetLayouter : MonoBehaviour {
       point1 = new Vector3(bottomRightX, bottomRightY, z);
       netSeg = Instantiate (NetSegDiag, point1, Quaternion.Euler(0, 0, 225)) as RopeSegment;
       netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayer45");
-      spriterRenderer = netSeg.GetComponent<SpriteRenderer>();
-      spriterRenderer.color = Color.green;
+      netSeg.GetComponent<SpriteRenderer>().color = Color.green;
       netSeg.gameObject.SetActive(false);
       inactiveSegments.Add(netSeg);
       netSeg.transform.parent = NetCollec.transform;
@@ -282,8 +269,7 @@ public class NetLayouter : MonoBehaviour {
     if (activeSegments.Count == 0)
       return 0;
     try {
-      RopeSegment test = activeSegments [segment];
-      var spriterRenderer = test.GetComponent<SpriteRenderer> ();
+      var spriterRenderer = activeSegments [segment].GetComponent<SpriteRenderer> ();
       switch (colorMode) {
       case 0: {
           spriterRenderer.color = Color.green;

@@ -435,8 +435,7 @@ public class PlayerControl : MonoBehaviour {
 			if(!aC) return;
 			if(!PlayerSfxAudioSource.isPlaying || forcePlay)
 			{
-				float pitch = UnityEngine.Random.Range(0.9f, 1.1f);
-				PlayerSfxAudioSource.pitch =pitch;
+				PlayerSfxAudioSource.pitch = UnityEngine.Random.Range(0.9f, 1.1f);
 				PlayerSfxAudioSource.clip = aC;
 				PlayerSfxAudioSource.volume = volume;
 				PlayerSfxAudioSource.Play();

@@ -89,8 +89,7 @@ public class SfxOptionsSceneManager : MonoBehaviour
     /// </summary>
     public void saveCustomDefaultBar()
     {
-        float value = customDefaultBar.value;
-        IniFileManager.instance.setCustomSfxRatio(value);
+        IniFileManager.instance.setCustomSfxRatio(customDefaultBar.value);
     }
 
     public void loadCustomDefaultBar()
@@ -100,8 +99,7 @@ public class SfxOptionsSceneManager : MonoBehaviour
 
     public void saveSfxBar()
     {
-        float value = sfxBar.value;
-        IniFileManager.instance.setSfxVolume(value);
+        IniFileManager.instance.setSfxVolume(sfxBar.value);
         if (this.SfxSource)
         {
             this.SfxSource.volume = sfxBar.value;
@@ -124,8 +122,7 @@ public class SfxOptionsSceneManager : MonoBehaviour
 
     public void saveMusicBar()
     {
-        float value = musicBar.value;
-        IniFileManager.instance.setMusicVolume(value);
+        IniFileManager.instance.setMusicVolume(musicBar.value);
         if (this.MusicSource)
         {
             this.MusicSource.volume = musicBar.value;

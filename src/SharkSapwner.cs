@@ -127,9 +127,8 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
 
         // The tutorial reads indices 0 and 1, so FlyNumber must be at least 2 in the intro scene.
         flyInstance = new FlyScript[FlyNumber];
-        PlayerControl player = Instantiate(Player) as PlayerControl;
-        player.StartPoint = PlayerStartPos;
-        playerInstance = player;
+        playerInstance = Instantiate(Player);
+        playerInstance.StartPoint = PlayerStartPos;
 
         // With 35 entries, min 0.3, max 0.6 and steps 8, entries 33-34 get 0.3, 25-32 get 0.375,
         // 17-24 get 0.45, 9-16 get 0.525, 1-8 get 0.6 and index 0 gets 0.675.
@@ -417,10 +416,9 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
     /// </summary>
     private int findEndPostion()
     {
-        float minDiatance = 0;
         int targetIndex = 0;
         Vector3 targetPosition = Fly.transform.position;
-        minDiatance = (SpawnPositions[0].transform.position - targetPosition).sqrMagnitude;
+        float minDiatance = (SpawnPositions[0].transform.position - targetPosition).sqrMagnitude;
         for (int i = 1; i < SpawnPositions.Length; i++)
         {   
             float temp = (SpawnPositions[i].transform.position - targetPosition).sqrMagnitude;
