@@ -532,7 +532,7 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
             {
                 currRankTxt = "--";
             }
-            gameOverText.text = "GAME OVER :)" + "\n\nCongratulations!" +  "\n\nWorld rank: " +currRankTxt;
+            gameOverText.text = END_GAME_WIN + "\n\nCongratulations!" +  "\n\nWorld rank: " +currRankTxt;
             GameObject[] sharkfins = GameObject.FindGameObjectsWithTag("Shark");
 
             foreach(GameObject sharko in sharkfins)
@@ -556,7 +556,7 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
                     playeScript.GmOver = true;
                 }
             }
-            gameOverText.text = "GAME OVER :(" + "\n\n" + precentage.ToString("0%") + " net completed";
+            gameOverText.text = END_GAME_LOSE + "\n\n" + precentage.ToString("0%") + " net completed";
         }
 
         Invoke("clenupScene", 7f);
