@@ -66,11 +66,11 @@ public class NetLayouter : MonoBehaviour {
   void PrepareArrayForLevelGeneration() {
     levelPoints.Add(StartPoint.transform.position);
     levelPoints.Add(EndPoint.transform.position); 
-    int index = 1;
-    int index2 = 0;
-    while (index < LevelNumber) {
-      Vector3 point1 = ComputeSubLevelPoints(levelPoints[index2*2], true);
-      Vector3 point2 = ComputeSubLevelPoints(levelPoints[index2*2+1], false);
+    int level = 1;
+    int previousLevel = 0;
+    while (level < LevelNumber) {
+      Vector3 point1 = ComputeSubLevelPoints(levelPoints[previousLevel*2], true);
+      Vector3 point2 = ComputeSubLevelPoints(levelPoints[previousLevel*2+1], false);
       // Swaps keep point1 left of and above point2 even when the offset exceeds half the rectangle
       // and the corners cross over.
       if (point1.x > point2.x) {
@@ -85,16 +85,16 @@ public class NetLayouter : MonoBehaviour {
       }
       levelPoints.Add(point1);
       levelPoints.Add(point2);
-      index++;
-      index2++;
+      level++;
+      previousLevel++;
     }
     // Prepare array witn number of segments per level
-    for (int index3 = 0; index3 < LevelNumber; index3++) {
+    for (int i = 0; i < LevelNumber; i++) {
       // Whole segments that fit along each side, e.g. a width of 25 with SegLength 4 gives 6, with
       // the remainder left unfilled.
-      int point1 = Mathf.FloorToInt(Mathf.Abs(levelPoints[index3*2].x - levelPoints[index3*2+1].x) / SegLength);
-      int point2 = Mathf.FloorToInt(Mathf.Abs(levelPoints[index3*2].y - levelPoints[index3*2+1].y) / SegLength);
-      nbOfSegsPerLevel.Add(new Vector2(point1, point2));
+      int horizontalSegs = Mathf.FloorToInt(Mathf.Abs(levelPoints[i*2].x - levelPoints[i*2+1].x) / SegLength);
+      int verticalSegs = Mathf.FloorToInt(Mathf.Abs(levelPoints[i*2].y - levelPoints[i*2+1].y) / SegLength);
+      nbOfSegsPerLevel.Add(new Vector2(horizontalSegs, verticalSegs));
     }
   }
 
@@ -123,11 +123,11 @@ public class NetLayouter : MonoBehaviour {
     for (int i = 0; i < LevelNumber; i++) {
       int j = 0;
       while (j < nbOfSegsPerLevel[i].x) {
-        float newAxisValue = (levelPoints[i*2].x + (j*SegLength));
-        float newAxisValue2 = (levelPoints[i*2].y);
+        float x = (levelPoints[i*2].x + (j*SegLength));
+        float y = (levelPoints[i*2].y);
         float z = levelPoints[i*2].z;
-        Vector3 point1 = new Vector3(newAxisValue, newAxisValue2, z);
-        RopeSegment netSeg = Instantiate (NetSeg, point1, Quaternion.Euler(0, 0, 90)) as RopeSegment;
+        Vector3 position = new Vector3(x, y, z);
+        RopeSegment netSeg = Instantiate (NetSeg, position, Quaternion.Euler(0, 0, 90)) as RopeSegment;
         netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayerH");
         netSeg.GetComponent<SpriteRenderer>().color = Color.green;
         if (i != 0) {
@@ -138,11 +138,11 @@ public class NetLayouter : MonoBehaviour {
         }
         netSeg.transform.parent = NetCollec.transform;
         // down
-        newAxisValue = (levelPoints[i*2+1].x - (j*SegLength));
-        newAxisValue2 = (levelPoints[i*2+1].y);
+        x = (levelPoints[i*2+1].x - (j*SegLength));
+        y = (levelPoints[i*2+1].y);
         z = levelPoints[i*2+1].z;
-        point1 = new Vector3(newAxisValue, newAxisValue2, z);
-        netSeg = Instantiate (NetSeg, point1, Quaternion.Euler(0, 0, 270)) as RopeSegment;
+        position = new Vector3(x, y, z);
+        netSeg = Instantiate (NetSeg, position, Quaternion.Euler(0, 0, 270)) as RopeSegment;
         netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayerH");
         netSeg.GetComponent<SpriteRenderer>().color = Color.green;
         if (i != 0) {
@@ -157,11 +157,11 @@ public class NetLayouter : MonoBehaviour {
 
       int k = 0;
       while (k < nbOfSegsPerLevel[i].y) {
-        float newAxisValue = (levelPoints[i*2].x);
-        float newAxisValue2 = (levelPoints[i*2].y - (k*SegLength));
+        float x = (levelPoints[i*2].x);
+        float y = (levelPoints[i*2].y - (k*SegLength));
         float z = levelPoints[i*2].z;
-        Vector3 point1 = new Vector3(newAxisValue, newAxisValue2, z);
-        RopeSegment netSeg = Instantiate (NetSeg, point1, Quaternion.Euler(0, 0, 0)) as RopeSegment;
+        Vector3 position = new Vector3(x, y, z);
+        RopeSegment netSeg = Instantiate (NetSeg, position, Quaternion.Euler(0, 0, 0)) as RopeSegment;
         netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayerV");
         netSeg.GetComponent<SpriteRenderer>().color = Color.green;
         if (i != 0) {
@@ -172,11 +172,11 @@ public class NetLayouter : MonoBehaviour {
         }
         netSeg.transform.parent = NetCollec.transform;
         // up
-        newAxisValue = (levelPoints[i*2+1].x);
-        newAxisValue2 = (levelPoints[i*2+1].y + (k*SegLength));
+        x = (levelPoints[i*2+1].x);
+        y = (levelPoints[i*2+1].y + (k*SegLength));
         z = levelPoints[i*2+1].z;
-        point1 = new Vector3(newAxisValue, newAxisValue2, z);
-        netSeg = Instantiate (NetSeg, point1, Quaternion.Euler(0, 0, 180)) as RopeSegment;
+        position = new Vector3(x, y, z);
+        netSeg = Instantiate (NetSeg, position, Quaternion.Euler(0, 0, 180)) as RopeSegment;
         netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayerV");
         netSeg.GetComponent<SpriteRenderer>().color = Color.green;
         if (i != 0) {
@@ -204,10 +204,10 @@ public class NetLayouter : MonoBehaviour {
     int i = 0;
     while (i < nbOfSegsPerLevel[0].y) {
       float middleXCoordinate = levelPoints[0].x + (SegLength * nbOfSegsPerLevel[0].x / 2);
-      float newAxisValue2 = levelPoints[0].y - (i*SegLength);
+      float y = levelPoints[0].y - (i*SegLength);
       float z = levelPoints[0].z;
-      Vector3 point1 = new Vector3(middleXCoordinate, newAxisValue2, z);
-      RopeSegment netSeg = Instantiate (NetSeg, point1, Quaternion.Euler(0, 0, 0)) as RopeSegment;
+      Vector3 position = new Vector3(middleXCoordinate, y, z);
+      RopeSegment netSeg = Instantiate (NetSeg, position, Quaternion.Euler(0, 0, 0)) as RopeSegment;
       netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayerV");
       netSeg.GetComponent<SpriteRenderer>().color = Color.green;
       activeSegments.Add(netSeg);
@@ -226,32 +226,32 @@ public class NetLayouter : MonoBehaviour {
       float bottomRightX = levelPoints[i*2+1].x;
       float bottomRightY = levelPoints[i*2+1].y;
 
-      Vector3 point1 = new Vector3(topLeftX, topLeftY, z);
-      RopeSegment netSeg = Instantiate (NetSegDiag, point1, Quaternion.Euler(0, 0, 45)) as RopeSegment;
+      Vector3 position = new Vector3(topLeftX, topLeftY, z);
+      RopeSegment netSeg = Instantiate (NetSegDiag, position, Quaternion.Euler(0, 0, 45)) as RopeSegment;
       netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayer45");
       netSeg.GetComponent<SpriteRenderer>().color = Color.green;
       netSeg.gameObject.SetActive(false);
       inactiveSegments.Add(netSeg);
       netSeg.transform.parent = NetCollec.transform;
 
-      point1 = new Vector3(topLeftX, bottomRightY, z);
-      netSeg = Instantiate (NetSegDiag, point1, Quaternion.Euler(0, 0, 135)) as RopeSegment;
+      position = new Vector3(topLeftX, bottomRightY, z);
+      netSeg = Instantiate (NetSegDiag, position, Quaternion.Euler(0, 0, 135)) as RopeSegment;
       netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayer135");
       netSeg.GetComponent<SpriteRenderer>().color = Color.green;
       netSeg.gameObject.SetActive(false);
       inactiveSegments.Add(netSeg);
       netSeg.transform.parent = NetCollec.transform;
 
-      point1 = new Vector3(bottomRightX, topLeftY, z);
-      netSeg = Instantiate (NetSegDiag, point1, Quaternion.Euler(0, 0, 315)) as RopeSegment;
+      position = new Vector3(bottomRightX, topLeftY, z);
+      netSeg = Instantiate (NetSegDiag, position, Quaternion.Euler(0, 0, 315)) as RopeSegment;
       netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayer135");
       netSeg.GetComponent<SpriteRenderer>().color = Color.green;
       netSeg.gameObject.SetActive(false);
       inactiveSegments.Add(netSeg);
       netSeg.transform.parent = NetCollec.transform;
 
-      point1 = new Vector3(bottomRightX, bottomRightY, z);
-      netSeg = Instantiate (NetSegDiag, point1, Quaternion.Euler(0, 0, 225)) as RopeSegment;
+      position = new Vector3(bottomRightX, bottomRightY, z);
+      netSeg = Instantiate (NetSegDiag, position, Quaternion.Euler(0, 0, 225)) as RopeSegment;
       netSeg.gameObject.layer = LayerMask.NameToLayer("NetLayer45");
       netSeg.GetComponent<SpriteRenderer>().color = Color.green;
       netSeg.gameObject.SetActive(false);

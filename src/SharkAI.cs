@@ -58,11 +58,11 @@ public class SharkAI : MonoBehaviour
     private float currentTime;
     private float previousTime;
 
-    private float currentTime2;
-    private float previousTime2;
+    private float animCurrentTime;
+    private float animPreviousTime;
 
     JavaSfxRecorderWrapper sharkAttackSfx;
-    JavaSfxRecorderWrapper spiderGrawlSfx;
+    JavaSfxRecorderWrapper sharkGrowlSfx;
 
     #endregion
 
@@ -99,21 +99,21 @@ public class SharkAI : MonoBehaviour
         this.currentTime = 0.0f;
         this.previousTime = 0.0f;
 
-        this.currentTime2 = 0.0f;
-        this.previousTime2 = 0.0f;
+        this.animCurrentTime = 0.0f;
+        this.animPreviousTime = 0.0f;
 
         this.volume = IniFileManager.instance.getSfxVolume();
         // Read once at spawn, so settings changed later apply only to new sharks.
         this.customDefault = IniFileManager.instance.getCustomSfxRatio();
 
         sharkAttackSfx = new JavaSfxRecorderWrapper("sharkSFX_attack.3gp");
-        spiderGrawlSfx = new JavaSfxRecorderWrapper("sharkSFX_grawl.3gp");
+        sharkGrowlSfx = new JavaSfxRecorderWrapper("sharkSFX_grawl.3gp");
         // Both recorded sounds are prepared up front so the first growl or attack plays without
         // setup delay.
         sharkAttackSfx.perepareForPlay();
-        spiderGrawlSfx.perepareForPlay();
+        sharkGrowlSfx.perepareForPlay();
         sharkAttackSfx.setVolume(volume);
-        spiderGrawlSfx.setVolume(volume);
+        sharkGrowlSfx.setVolume(volume);
     }
 
     #endregion
@@ -172,14 +172,14 @@ public class SharkAI : MonoBehaviour
 
         // The attack animation (AnimState 1) reverts to idle once 0.5 s have passed since it was
         // set.
-        this.currentTime2 = Time.timeSinceLevelLoad;
-        if (this.currentTime2 - this.previousTime2 > 0.5f)
+        this.animCurrentTime = Time.timeSinceLevelLoad;
+        if (this.animCurrentTime - this.animPreviousTime > 0.5f)
         {
             if (this.animator.GetInteger("AnimState") == 1)
             {
                 this.animator.SetInteger("AnimState", 0);
             }
-            this.previousTime2 = this.currentTime2;
+            this.animPreviousTime = this.animCurrentTime;
         }
     }
 
@@ -311,7 +311,7 @@ public class SharkAI : MonoBehaviour
             }
             else
             {
-                spiderGrawlSfx.playSfx();
+                sharkGrowlSfx.playSfx();
             }
         }
         catch (UnityException e)
@@ -324,7 +324,7 @@ public class SharkAI : MonoBehaviour
     {
         try
         {
-            spiderGrawlSfx.stopSfx();
+            sharkGrowlSfx.stopSfx();
 
             if (Random.Range(0.0f, 1.0f) < customDefault)
             {
@@ -348,7 +348,7 @@ public class SharkAI : MonoBehaviour
     {
         this.animator.SetInteger("AnimState", 1);
         // Resets the revert timer so the attack pose lasts a full 0.5 s.
-        this.previousTime2 = Time.timeSinceLevelLoad;
+        this.animPreviousTime = Time.timeSinceLevelLoad;
     }
 
     public void SharkDeath()

@@ -320,7 +320,7 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
         //spawn new batch
         if(shouldBeCalled > 0 && SharksList.Count == 0)
         {
-            StartCoroutine(SpawnShark2());
+            StartCoroutine(SpawnSharkBatch());
             shouldBeCalled--;
             timerTime = 0f;
             sharkBatchClened = false;
@@ -371,20 +371,20 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
         spawning = true;
         // Integer Range(0, 7) gives 0 to 6. previousSpwanPoint starts at 0, so the first spawn
         // never picks point 0, and each later spawn differs from the one before.
-        int random = UnityEngine.Random.Range(0, 7);
-        while (previousSpwanPoint == random)
-            random = UnityEngine.Random.Range(0, 7);
-        SharkAI nShark = Instantiate(Shark, new Vector3(SpawnPositions[random].transform.position.x, SpawnPositions[random].transform.position.y, 0), Quaternion.identity) as SharkAI;
+        int startIndex = UnityEngine.Random.Range(0, 7);
+        while (previousSpwanPoint == startIndex)
+            startIndex = UnityEngine.Random.Range(0, 7);
+        SharkAI nShark = Instantiate(Shark, new Vector3(SpawnPositions[startIndex].transform.position.x, SpawnPositions[startIndex].transform.position.y, 0), Quaternion.identity) as SharkAI;
         nShark.MoveTime = SharkMoveTime;
         nShark.InIntro = IsIntroScene;
-        int random2 = UnityEngine.Random.Range(0, 7);
-        nShark.EndPosition = new Vector3(SpawnPositions[random2].transform.position.x, SpawnPositions[random2].transform.position.y, nShark.transform.position.z);
+        int endIndex = UnityEngine.Random.Range(0, 7);
+        nShark.EndPosition = new Vector3(SpawnPositions[endIndex].transform.position.x, SpawnPositions[endIndex].transform.position.y, nShark.transform.position.z);
 
         // Rerolled until the end point differs from the start point.
-        while (random2 == random)
+        while (endIndex == startIndex)
         {
-            random2 = UnityEngine.Random.Range(0, 7);
-            nShark.EndPosition = new Vector3(SpawnPositions[random2].transform.position.x, SpawnPositions[random2].transform.position.y, nShark.transform.position.z);
+            endIndex = UnityEngine.Random.Range(0, 7);
+            nShark.EndPosition = new Vector3(SpawnPositions[endIndex].transform.position.x, SpawnPositions[endIndex].transform.position.y, nShark.transform.position.z);
         }
 
         // Every flyInstance slot must be filled before this runs.
@@ -407,7 +407,7 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
         }
 
         spawning = false;
-        previousSpwanPoint = random;
+        previousSpwanPoint = startIndex;
     }
 
     /// <summary>
@@ -580,7 +580,7 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
     /// Staggers up to four lanes, waiting 0, 1 or 2 seconds between them (integer Range(0, 3)), and
     /// rechecks gmOver after each wait. Later lanes appear only past 25%, 30% and 60% net.
     /// </summary>
-    private IEnumerator SpawnShark2()
+    private IEnumerator SpawnSharkBatch()
     {
         bool haveMegaShark = false;
         if (!gmOver)
