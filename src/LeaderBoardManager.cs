@@ -180,11 +180,11 @@ public class LeaderBoardManager : MonoBehaviour
                 ReportAchievement("ACHIEVEMENT_ID_FIRST_TRY", false);
 
                 // Rank 1 means no loaded top time is faster than this one.
-                if (GetCurrentRank(score) == 1f && playerNotTouched)
+                if (GetCurrentRank(score) == 1 && playerNotTouched)
                 {
                     ReportAchievement("ACHIEVEMENT_ID_PERFECT_LEVEL_HIGH_SCORE", false);
                 }
-                if (GetCurrentRank(score) == 1f)
+                if (GetCurrentRank(score) == 1)
                 {
                      ReportAchievement("ACHIEVEMENT_ID_TOP_LEADER", false);   
                 }

@@ -249,28 +249,26 @@ public class PlayerControl : MonoBehaviour {
 	/// </summary>
 	private void setAnimations()
 	{
+		float velocityX = GetComponent<Rigidbody2D>().velocity.x;
+		float velocityY = GetComponent<Rigidbody2D>().velocity.y;
+		if(stopAnims)
 		{
-			float velocityX = GetComponent<Rigidbody2D>().velocity.x;
-			float velocityY = GetComponent<Rigidbody2D>().velocity.y;
-			if(stopAnims)
-			{
-				return;
-			}
-			if(!OnNet)
-			{
-				animator.SetInteger("AnimState", 2);
-				return;
-			}
-			else if(OnNet)
-			{
-				if(velocityX!=0|| velocityY!=0)
-				{
-					animator.SetInteger("AnimState", 1);
-					return;
-				}
-			}
-			animator.SetInteger("AnimState", 0);
+			return;
 		}
+		if(!OnNet)
+		{
+			animator.SetInteger("AnimState", 2);
+			return;
+		}
+		else if(OnNet)
+		{
+			if(velocityX!=0|| velocityY!=0)
+			{
+				animator.SetInteger("AnimState", 1);
+				return;
+			}
+		}
+		animator.SetInteger("AnimState", 0);
 	}
 	
 	/// <summary>

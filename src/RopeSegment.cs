@@ -7,14 +7,14 @@ public class RopeSegment : MonoBehaviour {
 	void OnTriggerEnter2D(Collider2D other)
 	{
 		if (other.gameObject.tag == "Player") {
-			other.gameObject.transform.gameObject.SendMessage ("OnEnterRope", this.gameObject, SendMessageOptions.DontRequireReceiver);
+			other.gameObject.SendMessage ("OnEnterRope", this.gameObject, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 	
 	void OnTriggerExit2D(Collider2D other)
 	{
 		if (other.gameObject.tag == "Player") {
-			other.gameObject.transform.gameObject.SendMessage ("OnExitRope", this.gameObject, SendMessageOptions.DontRequireReceiver);
+			other.gameObject.SendMessage ("OnExitRope", this.gameObject, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

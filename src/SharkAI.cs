@@ -93,7 +93,7 @@ public class SharkAI : MonoBehaviour
 
         // attack animation
         this.animator = this.GetComponent<Animator>();
-        this.defaultColor = base.GetComponent<SpriteRenderer>().color;
+        this.defaultColor = this.GetComponent<SpriteRenderer>().color;
         this.flipColor = 0;
 
         this.currentTime = 0.0f;
