@@ -52,7 +52,7 @@ public class FlyScript : MonoBehaviour
         GetComponent<SpriteRenderer>().color = defaultColor;
     }
 
-    // u¿ywane do testów pozycji much
+    // używane do testów pozycji much
     public void setPosition(Vector3 position)
     {
         this.transform.position = position;
@@ -140,7 +140,7 @@ public class FlyScript : MonoBehaviour
         }
     }
 
-    //Wy³¹cza losowy ruch muchy
+    //Wyłącza losowy ruch muchy
     public void setDisableRandomMove(bool disableRandomMove)
     {
         // Starting a freeze clears the touched flag, so it records only touches made while
