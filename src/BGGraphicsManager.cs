@@ -36,7 +36,6 @@ public class BGGraphicsManager : MonoBehaviour {
 		// Rigidbody2D.
 		GameObject[] cloudsArr = GameObject.FindGameObjectsWithTag("Clouds");
 		if (cloudsArr.Length > 0) {
-			createCloud = false;
 			GameObject[] besideStart = Array.FindAll (cloudsArr, 
 				gm => (gm.transform.position.x < X_SPAWN_LIMIT)
 			);

@@ -156,13 +156,13 @@ private uint shouldBeCleaned = 0xFFFFFFFF;
         energyBar.UpdateValue(Energy/MaxEnergy);
         SharksList.Clear();
 
-        netGenerator = Camera.main.GetComponent(typeof(NetLayouter)) as NetLayouter;
+        netGenerator = Camera.main.GetComponent<NetLayouter>();
     }
 
     void Start()
     {
         gmOver = false;
-        pauseMeni = Camera.main.GetComponent(typeof(PauseMeni)) as PauseMeni;
+        pauseMeni = Camera.main.GetComponent<PauseMeni>();
         playerInstance.InIntro = false;
 
         startSpawning = false;

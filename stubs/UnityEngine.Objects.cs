@@ -191,7 +191,6 @@ namespace UnityEngine
         internal override bool Alive { get { return !destroyed && !ReferenceEquals(owner, null) && !owner.destroyed; } }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
 
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
