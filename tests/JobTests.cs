@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test a job of shared/JOBS.md, through the scenes as the host builds them.</summary>
+/// <summary>One test for each thing the game offers, through the scenes as the host builds them.</summary>
 public class JobTests : GameTest
 {
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The rules the jobs rest on, grouped by the script that holds them.</summary>
+/// <summary>The rules the game rests on, grouped by the script that holds them.</summary>
 public class RuleTests : GameTest
 {
     static void Reveal(int count)
